@@ -6,7 +6,6 @@ using Microsoft.IdentityModel.Claims;
 using Microsoft.IdentityModel.SecurityTokenService;
 using Microsoft.IdentityModel.Protocols.WSTrust;
 using Microsoft.IdentityModel.Configuration;
-using Microsoft.IdentityModel.Web;
 using System.Security.Cryptography.X509Certificates;
 
 namespace RPSTS
@@ -67,10 +66,10 @@ namespace RPSTS
         /// <returns>The scope information to be used for the token issuance.</returns>
         protected override Scope GetScope(IClaimsPrincipal principal, RequestSecurityToken request)
         {
-            // Note: The appliesTo has already been validated by the STS by the time we get here.
-
             // Demand that this is a valid relying party for this STS and get its corresponding token encrypting X509 certificate
-            return new Scope(request.AppliesTo.Uri.AbsoluteUri, GetCredentialsForAppliesTo(request.AppliesTo))
+            // before the appliesTo's Uri is read: this is where the appliesTo is validated.
+            X509EncryptingCredentials credentials = GetCredentialsForAppliesTo(request.AppliesTo);
+            return new Scope(request.AppliesTo.Uri.AbsoluteUri, credentials)
                 {
                     // Sign the issued token.
                     SigningCredentials = new X509SigningCredentials(

@@ -26,6 +26,7 @@ namespace RPSTS
                     "CN=sts.example"));
             this.SecurityTokenService =
                 typeof(RPSTS);
+            this.SecurityTokenHandlers.Add(new CustomUserNameSecurityTokenHandler());
         }
     }
 }
