@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using ServiceConfiguration = Microsoft.IdentityModel.Configuration.ServiceConfiguration;
+using TodoListHost;
 using Microsoft.IdentityModel.Protocols.WSTrust;
 
 namespace Tests
@@ -15,7 +18,7 @@ namespace Tests
 
         public Hosts()
         {
-            this.processes = new Process[] { Start("002_Host/bin/Debug/net48/Host.exe") };
+            this.processes = new Process[] { Start("002_Host/bin/Debug/net48/Host.exe"), Start("004_TodoListHost/bin/Debug/net48/TodoListHost.exe") };
         }
 
         static Process Start(string program)
@@ -41,6 +44,28 @@ namespace Tests
             try
             {
                 return factory.CreateChannel().Issue(userName, password, appliesTo);
+            }
+            finally
+            {
+                factory.Abort();
+            }
+        }
+
+        /// <summary>
+        /// Calls the to-do list service with the token in its header, as the README tells a client to.
+        /// </summary>
+        public static T Call<T>(string token, Func<ITodoListService, T> call)
+        {
+            ChannelFactory<ITodoListService> factory = new ChannelFactory<ITodoListService>(new BasicHttpBinding(), "http://localhost:8000/TodoListService");
+            try
+            {
+                ITodoListService service = factory.CreateChannel();
+                using (new OperationContextScope((IContextChannel)service))
+                {
+                    OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader(
+                        ServiceConfiguration.TokenHeaderName, ServiceConfiguration.TokenHeaderNamespace, token));
+                    return call(service);
+                }
             }
             finally
             {
