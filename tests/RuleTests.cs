@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.IdentityModel.Tokens;
 using System.Runtime.Serialization;
+using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using Entities;
@@ -22,6 +24,16 @@ namespace Tests
             ApplicationException e = Assert.Throws<ApplicationException>(
                 () => CertificateUtil.GetCertificate(StoreName.My, StoreLocation.LocalMachine, "CN=none.example"));
             Assert.Equal("No certificate was found for subject Name CN=none.example", e.Message);
+        }
+
+        [Fact]
+        public void UserNameHandlerChecksThePasswordsInTheSettings()
+        {
+            CustomUserNameSecurityTokenHandler handler = new CustomUserNameSecurityTokenHandler();
+
+            Assert.Equal("Admin", handler.ValidateToken(new UserNameSecurityToken("Admin", "changed"))[0].Name);
+            SecurityException e = Assert.Throws<SecurityException>(() => handler.ValidateToken(new UserNameSecurityToken("Admin", "password")));
+            Assert.Equal("Access is denied. Invalid password.", e.Message);
         }
 
         [Theory]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using Microsoft.IdentityModel.Claims;
 using System.Linq;
 using System.Security;
@@ -8,6 +9,7 @@ namespace RPSTS
 {
     /// <summary>
     /// Holds fixed in-memory users and their claim URIs, filled once by the static constructor.
+    /// The users' passwords come from the app settings AdminPassword, UserPassword and GuestPassword.
     /// Both maps must have the same keys, because the claim lookups index ClaimsMap directly.
     /// </summary>
     internal static class CredentialStore
@@ -18,9 +20,9 @@ namespace RPSTS
         static CredentialStore()
         {
             Credentials = new Dictionary<string, string>();
-            Credentials.Add("Admin", "password");
-            Credentials.Add("User", "password");
-            Credentials.Add("Guest", "password");
+            Credentials.Add("Admin", ConfigurationManager.AppSettings["AdminPassword"]);
+            Credentials.Add("User", ConfigurationManager.AppSettings["UserPassword"]);
+            Credentials.Add("Guest", ConfigurationManager.AppSettings["GuestPassword"]);
 
             ClaimsMap = new Dictionary<string, List<string>>();
             ClaimsMap.Add("Admin",
