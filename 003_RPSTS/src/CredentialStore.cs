@@ -110,7 +110,7 @@ namespace RPSTS
 
             claims.AddRange(roleSet);
 
-            return claims as List<Claim>;
+            return claims;
         }
     }
 }

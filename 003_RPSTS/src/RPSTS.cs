@@ -25,8 +25,6 @@ namespace RPSTS
         // client certificate store must contain the certificates with the specified subject names.        
         static RPSTS()
         {
-            _AppliesToMap = null;
-
             _AppliesToMap = new Dictionary<string, string>();
             // Keys are base addresses, and any path beneath them also matches (see
             // IsRegisteredAddress). Values name the relying party certificate subject.
@@ -89,8 +87,6 @@ namespace RPSTS
         /// returned.</exception>
         private X509EncryptingCredentials GetCredentialsForAppliesTo(EndpointAddress appliesTo)
         {
-            X509EncryptingCredentials result;
-
             // A missing AppliesTo or URI is reported as an invalid request rather than surfacing
             // as a null reference.
             if ((appliesTo == null) || (appliesTo.Uri == null) || (String.IsNullOrEmpty(appliesTo.Uri.AbsolutePath)))
@@ -99,8 +95,6 @@ namespace RPSTS
             }
 
             // Check whether the specified relying party is valid
-            result = null;
-
             var filteredMaps = from uri in _AppliesToMap.Keys
                                where IsRegisteredAddress(appliesTo.Uri, uri)
                                select uri;
@@ -110,7 +104,7 @@ namespace RPSTS
             if (filteredMaps != null && filteredMaps.Count() > 0)
             {
                 // Get the relying party certificate from LocalMachine\TrustedPeople store
-                result = new X509EncryptingCredentials(
+                return new X509EncryptingCredentials(
                     CertificateUtil.GetCertificate(
                         StoreName.TrustedPeople,
                         StoreLocation.LocalMachine,
@@ -119,8 +113,6 @@ namespace RPSTS
             }
             else
                 throw new InvalidRequestException(String.Format("Invalid relying party address: {0}", appliesTo.Uri.AbsoluteUri));
-
-            return result;
         }
 
         private static bool IsRegisteredAddress(Uri requested, string registered)
